@@ -18,6 +18,12 @@ public partial class AppShell : Shell
     {
         InitializeComponent();
 
+        // The code-built shell registers its controls' names, as XAML would, so FindByName finds them
+        Microsoft.Maui.Controls.Internals.INameScope names = new Microsoft.Maui.Controls.Internals.NameScope();
+        Microsoft.Maui.Controls.Internals.NameScope.SetNameScope(this, names);
+        foreach (var field in typeof(AppShell).GetFields())
+            names.RegisterName(field.Name, field.GetValue(this));
+
         // Initialize keyboard detection service
         try
         {
@@ -133,7 +139,7 @@ public partial class AppShell : Shell
         // Prepare borders for keyboard navigation
         var allButtons = new[]
         {
-            HomeButton, TimetableButton, AddELNORIOButton, AddCustomButton,
+            HomeButton, TimetableButton, AddSQAButton, AddCustomButton,
             GuidesButton, ExportButton, PrivacyButton, AccessibilityButton,
             ReportIssueButton, ThemeToggleButton
         };
@@ -146,6 +152,8 @@ public partial class AppShell : Shell
                 button.BorderColor = Colors.Transparent; // Will be set to blue when focused
             }
         }
+
+        StartFocusButtons();
     }
 
     private void ConfigureTouchMode()
@@ -153,7 +161,7 @@ public partial class AppShell : Shell
         // Remove blue borders for touch/mouse
         var allButtons = new[]
         {
-            HomeButton, TimetableButton, AddELNORIOButton, AddCustomButton,
+            HomeButton, TimetableButton, AddSQAButton, AddCustomButton,
             GuidesButton, ExportButton, PrivacyButton, AccessibilityButton,
             ReportIssueButton, ThemeToggleButton
         };
@@ -180,6 +188,15 @@ public partial class AppShell : Shell
 
         });
     }
+    /// <summary>
+    /// Opens the menu's row at the given index (0 Home, 1 Timetable, ... 4 Guides, 5 Export).
+    /// </summary>
+    public Task NavigateFromMenu(int id)
+    {
+        string[] routes = { "//home", "timetable", "newsqaexam", "newexam?type=custom", "guide", "export", "privacypolicy", "accessibility" };
+        return GoToAsync(routes[id]);
+    }
+
     private void UpdateVersionLabel()
     {
         // Update version label with app version
@@ -284,7 +301,7 @@ public partial class AppShell : Shell
             {
                 ("HomeButton", HomeButton),
                 ("TimetableButton", TimetableButton),
-                ("AddELNORIOButton", AddELNORIOButton),
+                ("AddSQAButton", AddSQAButton),
                 ("AddCustomButton", AddCustomButton),
                 ("ExportButton", ExportButton),
                 ("GuidesButton", GuidesButton),
@@ -352,7 +369,7 @@ public partial class AppShell : Shell
         }
     }
 
-    private async void OnAddELNORIOClicked(object? sender, EventArgs e)
+    private async void OnAddSQAClicked(object? sender, EventArgs e)
     {
         try
         {
@@ -634,8 +651,8 @@ public partial class AppShell : Shell
                             case "Timetable":
                                 OnTimetableClicked(button, EventArgs.Empty);
                                 break;
-                            case "Add Awarding Body Exam":
-                                OnAddELNORIOClicked(button, EventArgs.Empty);
+                            case "Add Qualifications Scotland Exam":
+                                OnAddSQAClicked(button, EventArgs.Empty);
                                 break;
                             case "Add Custom Exam":
                                 OnAddCustomClicked(button, EventArgs.Empty);

@@ -263,6 +263,12 @@ public class ShellKeyboardNavigationBehavior : Behavior<Shell>
     
     private void NavigateWithinFlyout(bool isShiftPressed)
     {
+        // Moves focus to the next menu row (Shift: the previous), wrapping at either end
+        var buttons = (_shell?.FlyoutContent as Element)?.GetVisualTreeDescendants().OfType<Button>().ToList();
+        if (buttons == null || buttons.Count == 0)
+            return;
+        var index = buttons.FindIndex(button => button.IsFocused);
+        buttons[(index + (isShiftPressed ? buttons.Count - 1 : 1)) % buttons.Count].Focus();
     }
 
 }

@@ -11,7 +11,6 @@ using Android.Views;
 #endif
 using Shell = Microsoft.Maui.Controls.Shell;
 using ShellContent = Microsoft.Maui.Controls.ShellContent;
-using ShellFlyoutItem = Microsoft.Maui.Controls.ShellFlyoutItem;
 
 namespace MyExams.Views;
 
@@ -790,7 +789,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
             {
                 firebase.SendEvent(FirebaseEvents.TIMETABLE_CLICKED_HOMEPAGE);
                 CrashLogger.LogMessage("Navigating to Timetable from HomePage", "HomePage");
-                if (Application.Current?.MainPage is MainPage mainPage)
+                if (Application.Current?.MainPage is AppShell mainPage)
                 {
                     await mainPage.NavigateFromMenu(1); // Timetable is index 1
                 }
@@ -800,7 +799,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
             {
                 firebase.SendEvent(FirebaseEvents.GUIDES_CLICKED_HOMEPAGE);
                 CrashLogger.LogMessage("Navigating to Guides from HomePage", "HomePage");
-                if (Application.Current?.MainPage is MainPage mainPage)
+                if (Application.Current?.MainPage is AppShell mainPage)
                 {
                     await mainPage.NavigateFromMenu(4); // Guides is index 4
                 }
@@ -810,7 +809,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
             {
                 firebase.SendEvent(FirebaseEvents.EXPORT_CLICKED_HOMEPAGE);
                 CrashLogger.LogMessage("Navigating to Export from HomePage", "HomePage");
-                if (Application.Current?.MainPage is MainPage mainPage)
+                if (Application.Current?.MainPage is AppShell mainPage)
                 {
                     await mainPage.NavigateFromMenu(5); // Export is index 5
                 }

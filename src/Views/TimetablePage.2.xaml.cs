@@ -2,6 +2,9 @@ using CommunityToolkit.Mvvm.Input;
 using MyExams.Models.IO;
 using MyExams.Resources.Strings;
 using MyExams.ViewModels;
+using MyExams.Compatibility;
+using MyExams.Utils;
+using MyExams.Views.Popups;
 namespace MyExams.Views;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -11,6 +14,12 @@ public partial class TimetablePage : ContentPage
 	public TimetablePage()
 	{
 		InitializeComponent();
+		BindingContext = ServiceHelper.GetService<TimetableViewModel>();
+		ItemsListView.ItemTemplate = new DataTemplate(new ItemTemplateLoader(this).LoadDataTemplate);
+		ItemsListView.GroupHeaderTemplate = new DataTemplate(new GroupHeaderTemplateLoader().LoadDataTemplate);
+#if ANDROID
+		ItemsListView.HandlerChanged += (s, e) => MyExams.Platforms.Android.AndroidListViewKeyboardHandler.ConfigureListViewKeyboard(ItemsListView);
+#endif
 
 		if (BindingContext is TimetableViewModel viewModel)
 		{
@@ -31,6 +40,8 @@ public partial class TimetablePage : ContentPage
     protected override void OnDisappearing()
     {
         base.OnDisappearing();
+        MessagingCenter.Unsubscribe<FabPopupPage>(this, Events.ADD_SQA);
+        MessagingCenter.Unsubscribe<FabPopupPage>(this, Events.ADD_CUSTOM);
 
         if (BindingContext is TimetableViewModel vm)
             vm.OnDisappearing();
@@ -61,6 +72,13 @@ public partial class TimetablePage : ContentPage
 	#endregion
 
 	#region Templates
+	private sealed partial class ItemTemplateLoader
+	{
+		private readonly TimetablePage root;
+
+		internal ItemTemplateLoader(TimetablePage root) => this.root = root;
+	}
+
 	private sealed partial class GroupHeaderTemplateLoader
 	{
 		internal object LoadDataTemplate()

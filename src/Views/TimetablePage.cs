@@ -4,11 +4,8 @@ using Microsoft.AppCenter.Crashes;
 using CommunityToolkit.Maui;
 using Mopups;
 using Mopups.Hosting;
-using MyExams.Data.Repository;
 using CommunityToolkit.Maui.Core;
-using MyExams.Utils.Constants;
 using MyExams.Services;
-using static MyExams.Services.INotificationService;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -40,7 +37,7 @@ namespace MyExams.Views
 
                 // Column 1 is Star so the details take the leftover width. Columns 0 and 2 size to
                 // their content, so a hidden delete button frees its column.
-                grid.SetValue(Layout.PaddingProperty, new Thickness(8, 8, 8, 8));
+                grid.SetValue(Microsoft.Maui.Controls.Layout.PaddingProperty, new Thickness(8, 8, 8, 8));
                 grid.SetAppThemeColor(VisualElement.BackgroundColorProperty, Color.FromArgb("#FDFCF3"), Color.FromArgb("#283031"));
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });

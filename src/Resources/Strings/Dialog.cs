@@ -1,0 +1,7 @@
+namespace MyExams.Resources.Strings
+{
+    public static class Dialog
+    {
+        public const string Labels = "Show qualifications";
+    }
+}
