@@ -21,7 +21,7 @@ public partial class AppShell : Shell
         // The code-built shell registers its controls' names, as XAML would, so FindByName finds them
         Microsoft.Maui.Controls.Internals.INameScope names = new Microsoft.Maui.Controls.Internals.NameScope();
         Microsoft.Maui.Controls.Internals.NameScope.SetNameScope(this, names);
-        foreach (var field in typeof(AppShell).GetFields())
+        foreach (var field in typeof(AppShell).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
             names.RegisterName(field.Name, field.GetValue(this));
 
         // Initialize keyboard detection service

@@ -53,7 +53,8 @@ namespace Microsoft.Maui
             var context = new MauiContext(new StandInServices(IPlatformApplication.Current!.Services));
             _window = IPlatformApplication.Current.Application.CreateWindow(new ActivationState(context));
             _window.ToHandler(context);
-            Window.DecorView.AddView((Android.Views.View)_window.Content.ToPlatform(context));
+            Window.DecorView.AddView((Android.Views.View)_window.Content!.ToPlatform(context));
+            ShellView.Layout(Window.DecorView);
             _window.Created();
             _window.Activated();
             _window.Resumed();

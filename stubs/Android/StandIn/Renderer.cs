@@ -152,6 +152,25 @@ namespace Microsoft.Maui
             menuButton.Click += (s, e) => _shell.FlyoutIsPresented = !_shell.FlyoutIsPresented;
             _toolbar.AddView(menuButton);
             _flyout = new FlyoutView(handler, shell);
+            shell.Navigated += (s, e) => Looper.Main.Post(() => Layout(this));
+            shell.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(Shell.FlyoutIsPresented))
+                    Looper.Main.Post(() => Layout(this));
+            };
+        }
+
+        /// <summary>A layout pass: every view in the tree is reached, so each element on screen has its handler.</summary>
+        public static void Layout(AView view)
+        {
+            if (view is AViewGroup group)
+            {
+                for (int i = 0; i < group.ChildCount; i++)
+                {
+                    if (group.GetChildAt(i) is { } child)
+                        Layout(child);
+                }
+            }
         }
 
         protected override IEnumerable<AView> Children
@@ -161,6 +180,7 @@ namespace Microsoft.Maui
                 yield return _toolbar;
                 if (_shell.FlyoutIsPresented)
                     yield return _flyout;
+                (_shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.GetOrCreateContent();
                 if (Handler.PlatformOf(_shell.CurrentPage) is { } page)
                     yield return page;
             }
