@@ -15,6 +15,8 @@ static class Device
     /// <summary>Starts the app on a fresh device (or again on the given one, as after a restart).</summary>
     public static string Launch(bool keyboard = false, string? folder = null)
     {
+        // A new process: what the last run kept in static state is gone
+        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
         folder ??= Path.Combine(Path.GetTempPath(), "myexams-tests", Guid.NewGuid().ToString("N"));
         Phone.UseFolder(folder);
         if (keyboard)
@@ -41,12 +43,16 @@ static class Device
     /// <summary>The element on the page with this name or automation id.</summary>
     public static T Find<T>(Element root, string id) where T : Element => Phone.OnUi(() =>
         root.GetVisualTreeDescendants().OfType<T>().FirstOrDefault(e => e.AutomationId == id || e.StyleId == id)
-        ?? throw new InvalidOperationException($"No {typeof(T).Name} {id}"));
+        ?? throw new InvalidOperationException($"No {typeof(T).Name} {id} on {root}"));
 
     public static void Tap(Button button) => Do(button.SendClicked);
 
     /// <summary>Taps the menu row with this text, as the user does with the menu open.</summary>
     public static void TapMenu(string text) => Tap(Phone.OnUi(() => ((Element)Shell.FlyoutContent).GetVisualTreeDescendants().OfType<Button>().First(b => b.Text == text)));
+
+    /// <summary>The button in the page's title bar with this accessible name.</summary>
+    public static Button TitleButton(Page page, string name) => Phone.OnUi(() =>
+        ((Element)NavigationPage.GetTitleView(page)).GetVisualTreeDescendants().OfType<Button>().First(b => AutomationProperties.GetName(b) == name || b.Text == name));
 
     public static void Type(InputView input, string text) => Do(() => input.Text = text);
 
