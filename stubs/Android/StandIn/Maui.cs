@@ -31,6 +31,7 @@ namespace Microsoft.Maui
         {
             Current = this;
             Android.StandIn.Device.Install(GetType().Assembly);
+            DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, StandInFontNamedSizeService>();
             Looper.Main.Run(() =>
             {
                 var mauiApp = CreateMauiApp();

@@ -197,6 +197,21 @@ namespace Microsoft.Maui
         }
     }
 
+    /// <summary>The text sizes that Android gives MAUI's named font sizes, in device-independent units.</summary>
+    sealed class StandInFontNamedSizeService : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10,
+            NamedSize.Caption => 12,
+            NamedSize.Medium => 17,
+            NamedSize.Large => 22,
+            NamedSize.Body or NamedSize.Subtitle => 16,
+            NamedSize.Title => 24,
+            _ => 14
+        };
+    }
+
     /// <summary>A ListView's RecyclerView: its adapter counts the rows (and group headers) of the list as it is now.</summary>
     sealed class ListRecyclerView : RecyclerView
     {
