@@ -98,10 +98,18 @@ namespace Android.StandIn
                 if (activity == null)
                     return false;
                 var e = new KeyEvent(KeyEventActions.Down, key, ctrl, shift);
-                for (View? view = activity.CurrentFocus ?? activity.Window.DecorView; view != null; view = view.Parent as View)
+                try
                 {
-                    if (view.DispatchKeyEvent(e))
-                        return true;
+                    for (View? view = activity.CurrentFocus ?? activity.Window.DecorView; view != null; view = view.Parent as View)
+                    {
+                        if (view.DispatchKeyEvent(e))
+                            return true;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A key listener that throws is an uncaught exception on the UI thread
+                    OnUncaughtException(ex);
                 }
                 return false;
             });
