@@ -46,6 +46,8 @@ namespace Android.App
 
         internal static Application? Current { get; private set; }
 
+        internal static void Stop() => Current = null;
+
         /// <summary>The application's context; a plain context before the application exists.</summary>
         public static Context Context => Current ?? s_systemContext;
 

@@ -15,7 +15,8 @@ static class Device
     /// <summary>Starts the app on a fresh device (or again on the given one, as after a restart).</summary>
     public static string Launch(bool keyboard = false, string? folder = null)
     {
-        // A new process: what the last run kept in static state is gone
+        // A new process: the last one ends, and what it kept in static state is gone
+        Phone.StopApp();
         CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
         folder ??= Path.Combine(Path.GetTempPath(), "myexams-tests", Guid.NewGuid().ToString("N"));
         Phone.UseFolder(folder);

@@ -126,7 +126,19 @@ namespace Android.StandIn
 
     sealed class LooperTimer : IDispatcherTimer
     {
+        static readonly List<LooperTimer> s_running = new();
+
         Timer? _timer;
+
+        /// <summary>Stops every timer, as the app's process ends.</summary>
+        public static void StopAll()
+        {
+            lock (s_running)
+            {
+                foreach (var timer in s_running.ToList())
+                    timer.Stop();
+            }
+        }
 
         public TimeSpan Interval { get; set; }
 
@@ -139,6 +151,8 @@ namespace Android.StandIn
         public void Start()
         {
             Stop();
+            lock (s_running)
+                s_running.Add(this);
             _timer = new Timer(_ => Looper.Main.Post(OnTick), null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
         }
 
@@ -146,6 +160,8 @@ namespace Android.StandIn
         {
             _timer?.Dispose();
             _timer = null;
+            lock (s_running)
+                s_running.Remove(this);
         }
 
         void OnTick()

@@ -55,10 +55,16 @@ namespace Microsoft.Maui
             _window = IPlatformApplication.Current.Application.CreateWindow(new ActivationState(context));
             _window.ToHandler(context);
             Window.DecorView.AddView((Android.Views.View)_window.Content!.ToPlatform(context));
-            ShellView.Layout(Window.DecorView);
             _window.Created();
             _window.Activated();
             _window.Resumed();
+            Looper.Main.Post(() =>
+            {
+                ShellView.Layout(Window.DecorView);
+                // Out of touch mode, Android gives the first focusable view focus at the first layout
+                if (Phone.IsKeyboardAttached && CurrentFocus == null)
+                    Window.DecorView.RequestFocus();
+            });
         }
 
         protected override void OnDestroy()

@@ -145,6 +145,27 @@ namespace Android.StandIn
             return activity;
         }
 
+        /// <summary>Ends the app's process: its activities are destroyed, its timers stop and focus is cleared.</summary>
+        public static void StopApp()
+        {
+            Looper.Main.Run(() =>
+            {
+                List<Activity> activities;
+                lock (s_lock)
+                {
+                    activities = s_activities.ToList();
+                    s_activities.Clear();
+                }
+                foreach (var activity in activities)
+                    activity.PerformDestroy();
+                CurrentActivity = null;
+                LooperTimer.StopAll();
+                View.FocusedView?.ClearFocus();
+                Android.App.Application.Stop();
+                return true;
+            });
+        }
+
         internal static void OnFinished(Activity activity)
         {
             lock (s_lock)

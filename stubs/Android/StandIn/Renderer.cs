@@ -137,10 +137,15 @@ namespace Microsoft.Maui
         }
     }
 
-    /// <summary>The Shell's view: the toolbar with its menu button, the flyout while it is open, then the current page.</summary>
+    /// <summary>
+    /// The Shell's view: the current page, the flyout while it is open, and the toolbar with its menu
+    /// button. As with Android's fragments, the current page is attached at the next layout pass, after
+    /// the navigation that chose it.
+    /// </summary>
     sealed class ShellView : ElementViewGroup
     {
         readonly Shell _shell;
+        AView? _page;
         readonly AndroidX.AppCompat.Widget.Toolbar _toolbar;
         readonly AViewGroup _flyout;
 
@@ -163,6 +168,11 @@ namespace Microsoft.Maui
         /// <summary>A layout pass: every view in the tree is reached, so each element on screen has its handler.</summary>
         public static void Layout(AView view)
         {
+            if (view is ShellView shell)
+            {
+                (shell._shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.GetOrCreateContent();
+                shell._page = shell.Handler.PlatformOf(shell._shell.CurrentPage);
+            }
             if (view is AViewGroup group)
             {
                 for (int i = 0; i < group.ChildCount; i++)
@@ -177,12 +187,11 @@ namespace Microsoft.Maui
         {
             get
             {
-                yield return _toolbar;
+                if (_page != null)
+                    yield return _page;
                 if (_shell.FlyoutIsPresented)
                     yield return _flyout;
-                (_shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.GetOrCreateContent();
-                if (Handler.PlatformOf(_shell.CurrentPage) is { } page)
-                    yield return page;
+                yield return _toolbar;
             }
         }
 
