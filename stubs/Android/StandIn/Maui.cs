@@ -19,7 +19,7 @@ namespace Microsoft.Maui
         {
         }
 
-        public static MauiApplication Current { get; private set; } = null!;
+        public static new MauiApplication Current { get; private set; } = null!;
 
         public IServiceProvider Services { get; protected set; } = null!;
 
