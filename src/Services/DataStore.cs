@@ -16,7 +16,16 @@ namespace MyExams.Services
         public List<Exam> GetTimetableItems2() =>
             Load().OrderBy(exam => exam.Day.Date).ThenBy(exam => exam.StartTime).ToList();
 
-        public bool Contains(Exam exam) => Load().Any(item => item.IsSameSitting(exam));
+        /// <summary>
+        /// Adds a copy of a listed exam unless the same sitting is already in the timetable; false when it is.
+        /// </summary>
+        public bool TryAddCopy(Exam exam)
+        {
+            if (Load().Any(item => item.IsSameSitting(exam)))
+                return false;
+            AddExam(new Exam { subject = exam.subject, qualification = exam.qualification, paper = exam.paper, Day = exam.Day, StartTime = exam.StartTime, EndTime = exam.EndTime });
+            return true;
+        }
 
         public void AddExam(Exam exam)
         {

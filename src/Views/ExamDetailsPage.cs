@@ -28,13 +28,11 @@ namespace MyExams.Views
 
         async void OnAddClicked(object? sender, EventArgs e)
         {
-            var dataStore = ServiceHelper.GetService<DataStore>();
-            if (dataStore.Contains(_exam))
+            if (!ServiceHelper.GetService<DataStore>().TryAddCopy(_exam))
             {
                 await DisplayAlert("Already added", "This exam is already in your timetable.", "OK");
                 return;
             }
-            dataStore.AddExam(new Exam { subject = _exam.subject, qualification = _exam.qualification, paper = _exam.paper, Day = _exam.Day, StartTime = _exam.StartTime, EndTime = _exam.EndTime });
             await Navigation.PopAsync();
         }
 

@@ -48,13 +48,11 @@ namespace MyExams.Views
             if (e.SelectedItem is not Exam exam)
                 return;
             _list.SelectedItem = null;
-            var dataStore = ServiceHelper.GetService<DataStore>();
-            if (dataStore.Contains(exam))
+            if (!ServiceHelper.GetService<DataStore>().TryAddCopy(exam))
             {
                 await DisplayAlert("Already added", "This exam is already in your timetable.", "OK");
                 return;
             }
-            dataStore.AddExam(new Exam { subject = exam.subject, qualification = exam.qualification, paper = exam.paper, Day = exam.Day, StartTime = exam.StartTime, EndTime = exam.EndTime });
             await Navigation.PopAsync();
         }
     }

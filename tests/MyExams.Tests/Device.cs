@@ -57,5 +57,11 @@ static class Device
 
     public static void Type(InputView input, string text) => Do(() => input.Text = text);
 
-    public static void Select(ListView list, Func<object, bool> which) => Do(() => list.SelectedItem = list.ItemsSource.Cast<object>().First(which));
+    /// <summary>Taps the list's first row that matches, once the list has loaded its rows.</summary>
+    public static void Select(ListView list, Func<object, bool> which)
+    {
+        for (int i = 0; i < 50 && Phone.OnUi(() => list.ItemsSource) == null; i++)
+            Thread.Sleep(100);
+        Do(() => list.SelectedItem = list.ItemsSource.Cast<object>().First(which));
+    }
 }

@@ -96,4 +96,14 @@ public class KeyboardTests
         Press(Keycode.F1);
         Assert.True(MenuOpen);
     }
+
+    [Fact]
+    public void InTouchMode_FocusingAMenuRowRunsIt()
+    {
+        Device.Launch();
+        Device.Do(() => Device.Shell.FlyoutIsPresented = true);
+        Device.Do(() => Device.Shell.GuidesButton.Focus());
+        Assert.IsType<GuidePage>(Device.Page);
+        Assert.False(MenuOpen);
+    }
 }

@@ -124,7 +124,7 @@ namespace Android.StandIn
         });
 
         /// <summary>Lets the UI thread finish what it was given, its delays included.</summary>
-        public static void Settle(int quietMilliseconds = 700) => Looper.Main.WaitUntilIdle(quietMilliseconds, 20000);
+        public static void Settle(int quietMilliseconds = 900) => Looper.Main.WaitUntilIdle(quietMilliseconds, 20000);
 
         /// <summary>Starts the activity that the intent names, creating the application first if it is not running.</summary>
         public static Activity StartActivity(Intent intent)
