@@ -17,7 +17,6 @@ namespace MyExams.Views
 {
     public partial class TimetablePage : ContentPage
     {
-
 		private async void ShowHelp(object sender, EventArgs e)
 		{
 			var popup = new PopupTimetable();
