@@ -41,7 +41,7 @@ namespace MyExams.Views
 
         void Filter(string? subject) => _list.ItemsSource = string.IsNullOrWhiteSpace(subject)
             ? _exams
-            : _exams.Where(exam => exam.subject.Contains(subject.Trim(), StringComparison.OrdinalIgnoreCase)).ToList();
+            : _exams.Where(exam => exam.SubjectMatches(subject)).ToList();
 
         async void OnExamSelected(object? sender, SelectedItemChangedEventArgs e)
         {

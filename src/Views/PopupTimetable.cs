@@ -54,7 +54,7 @@ namespace MyExams.Views
             var exams = await ServiceHelper.GetService<DataStore>().GetSqaExams();
             _results.ItemsSource = string.IsNullOrWhiteSpace(subject)
                 ? new List<Exam>()
-                : exams.Where(exam => exam.subject.Contains(subject.Trim(), StringComparison.OrdinalIgnoreCase)).ToList();
+                : exams.Where(exam => exam.SubjectMatches(subject)).ToList();
         }
 
         async void OnExamSelected(object? sender, SelectedItemChangedEventArgs e)

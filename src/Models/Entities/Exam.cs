@@ -32,6 +32,11 @@ namespace MyExams.Models.Entities
         public string StartTimeEndTimeStr => $"{StartTime:hh\\:mm} - {EndTime:hh\\:mm}";
 
         /// <summary>
+        /// The subject search: the subject holds the typed text, ignoring case and surrounding spaces.
+        /// </summary>
+        public bool SubjectMatches(string text) => subject.Contains(text.Trim(), StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>
         /// Two exams are the same sitting when subject, qualification, paper and day all match.
         /// </summary>
         public bool IsSameSitting(Exam other) =>
