@@ -143,15 +143,26 @@ namespace Android.Views
 
         public void SetBackgroundColor(Android.Graphics.Color color) => BackgroundColor = color;
 
-        /// <summary>Hands a key to this view's key listener; true when the listener handled it.</summary>
+        /// <summary>
+        /// Hands a key to this view's key listener; true when it was handled. A confirm key that the
+        /// listener leaves unhandled performs the click of a clickable, enabled view, as View.onKeyDown does.
+        /// </summary>
         public bool DispatchKeyEvent(KeyEvent e)
         {
             var handler = KeyPress;
-            if (handler == null)
-                return false;
-            var args = new KeyEventArgs(true, e.KeyCode, e);
-            handler(this, args);
-            return args.Handled;
+            if (handler != null)
+            {
+                var args = new KeyEventArgs(true, e.KeyCode, e);
+                handler(this, args);
+                if (args.Handled)
+                    return true;
+            }
+            if (e.KeyCode is Keycode.Enter or Keycode.DpadCenter or Keycode.Space && Clickable && Enabled)
+            {
+                PerformClick();
+                return true;
+            }
+            return false;
         }
 
         public class KeyEventArgs : EventArgs
@@ -224,7 +235,8 @@ namespace Android.Views
 
     public class Window : Java.Lang.Object
     {
-        public Window(Context context) => DecorView = new ViewGroup(context);
+        /// <summary>The decor view holds the activity's content and, as Android's window sets it, gives focus to its descendants first.</summary>
+        public Window(Context context) => DecorView = new ViewGroup(context) { DescendantFocusability = DescendantFocusability.AfterDescendants };
 
         public ViewGroup DecorView { get; }
 

@@ -34,6 +34,13 @@ public class KeyboardTests
         Assert.True(Phone.OnUi(() => Device.Shell.TimetableButton.IsFocused));
         Press(Keycode.Tab, ctrl: true, shift: true);
         Assert.True(Phone.OnUi(() => Device.Shell.HomeButton.IsFocused));
+
+        for (int i = 0; i < 4; i++)
+            Press(Keycode.Tab, ctrl: true);
+        Assert.True(Phone.OnUi(() => Device.Shell.GuidesButton.IsFocused));
+        Press(Keycode.Enter);
+        Assert.IsType<GuidePage>(Device.Page);
+        Assert.False(MenuOpen);
     }
 
     [Fact]
@@ -57,12 +64,19 @@ public class KeyboardTests
         Assert.True(Phone.OnUi(() => list.IsFocused));
 
         Press(Keycode.Tab);
-        Assert.Equal("ImageButton", Phone.OnUi(() => Phone.CurrentActivity!.CurrentFocus!.GetType().Name));
+        var menuButton = Phone.OnUi(() => Phone.CurrentActivity!.CurrentFocus!);
+        Assert.IsType<Android.Widget.ImageButton>(menuButton);
         Assert.Equal(FocusRealm.Toolbar, AndroidFocusManager.Instance.CurrentRealm);
 
         Press(Keycode.Tab);
         Assert.True(Phone.OnUi(() => list.IsFocused));
         Assert.Equal(new[] { FocusRealm.Toolbar, FocusRealm.Page }, realms);
+
+        // A tap on the menu button opens the menu; Escape still reaches the Shell and closes it
+        Device.Do(() => menuButton.PerformClick());
+        Assert.True(MenuOpen);
+        Press(Keycode.Escape);
+        Assert.False(MenuOpen);
     }
 
     [Fact]

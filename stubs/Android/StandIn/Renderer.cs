@@ -1,8 +1,8 @@
 // Stand-in for MAUI's Android renderer: handlers that give every view a stand-in Android view as its
 // PlatformView, in a parent/child tree that follows the MAUI tree. The Shell's view holds a Toolbar with
 // its navigation (menu) button, the flyout while it is open, and the current page; a ListView gets a
-// RecyclerView with a LinearLayoutManager. MAUI's Focus request maps to RequestFocus, and a focus change
-// on a view sets the element's IsFocused. Nothing is drawn.
+// RecyclerView with a LinearLayoutManager. MAUI's Focus request maps to RequestFocus, a focus change
+// on a view sets the element's IsFocused, and a button's click raises its Clicked. Nothing is drawn.
 using Android.Content;
 using Android.StandIn;
 using AndroidX.RecyclerView.Widget;
@@ -94,15 +94,20 @@ namespace Microsoft.Maui
         {
             base.ConnectHandler(platformView);
             platformView.FocusChange += OnFocusChange;
+            platformView.Click += OnClick;
         }
 
         protected override void DisconnectHandler(AView platformView)
         {
             platformView.FocusChange -= OnFocusChange;
+            platformView.Click -= OnClick;
             base.DisconnectHandler(platformView);
         }
 
         void OnFocusChange(object? sender, AView.FocusChangeEventArgs e) => VirtualView.IsFocused = e.HasFocus;
+
+        // As MAUI's ButtonHandler: the platform button's click is the Button's Clicked
+        void OnClick(object? sender, EventArgs e) => (VirtualView as IButton)?.Clicked();
 
         internal AView? PlatformOf(object? element) =>
             element is IView view && MauiContext != null ? view.ToPlatform(MauiContext) as AView : null;
