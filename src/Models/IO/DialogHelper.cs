@@ -16,7 +16,7 @@ namespace MyExams.Models.IO
             var result = new List<bool>();
             new AlertDialog.Builder(Platform.CurrentActivity!)
                 .SetTitle(title)
-                .SetMultiChoiceItems(options.Select(o => o.Name ?? "").ToArray(), ticks.ToArray(), (s, e) => ticks[e.Which] = e.IsChecked)
+                .SetMultiChoiceItems(options.Select(o => o.Name ?? "").ToArray(), ticks, (s, e) => ticks[e.Which] = e.IsChecked)
                 .SetPositiveButton("OK", (s, e) => result = ticks.ToList())
                 .SetNegativeButton("Cancel", (s, e) => result = new List<bool>())
                 .Show();
