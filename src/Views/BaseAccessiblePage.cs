@@ -42,8 +42,8 @@ public abstract class BaseAccessiblePage : ContentPage
             KeyboardService = ServiceHelper.GetService<IKeyboardDetectionService>();
             if (KeyboardService != null)
             {
-                // The service holds these handlers, which keep the page reachable while the
-                // service lives, so the finalizer below may not run until then.
+                // The service holds these handlers while the page shows; OnDisappearing removes
+                // them, so a closed page is not kept reachable by the service.
                 KeyboardService.KeyboardConnectedChanged += OnKeyboardConnectedChanged;
                 KeyboardService.KeyboardModeChanged += OnKeyboardModeChanged;
             }
@@ -118,6 +118,12 @@ public abstract class BaseAccessiblePage : ContentPage
 
         if (KeyboardService != null)
         {
+            // Subscribes again after OnDisappearing removed the handlers; removing first keeps
+            // the constructor's subscription from being doubled.
+            KeyboardService.KeyboardConnectedChanged -= OnKeyboardConnectedChanged;
+            KeyboardService.KeyboardConnectedChanged += OnKeyboardConnectedChanged;
+            KeyboardService.KeyboardModeChanged -= OnKeyboardModeChanged;
+            KeyboardService.KeyboardModeChanged += OnKeyboardModeChanged;
             // Re-applies the current service state, since change events raised while the page was
             // hidden may have been missed.
             ConfigureForKeyboardConnection(KeyboardService.IsKeyboardConnected);
@@ -250,10 +256,15 @@ public abstract class BaseAccessiblePage : ContentPage
     protected override void OnDisappearing()
     {
         base.OnDisappearing();
+        if (KeyboardService != null)
+        {
+            KeyboardService.KeyboardConnectedChanged -= OnKeyboardConnectedChanged;
+            KeyboardService.KeyboardModeChanged -= OnKeyboardModeChanged;
+        }
     }
 
     /// <summary>
-    /// Unsubscribes only when the page is finalized, not when it disappears.
+    /// Unsubscribes as OnDisappearing does, for a page that is finalized.
     /// </summary>
     ~BaseAccessiblePage()
     {

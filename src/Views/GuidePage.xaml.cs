@@ -41,8 +41,15 @@ public partial class GuidePage : ContentPage
         }
         catch (Exception)
         {
-            // Only one retry, with the same URL and launch mode.
-            await Browser.OpenAsync(item.Url, BrowserLaunchMode.External);
+            // Only one retry, with the same URL and launch mode; if it fails too, for example
+            // with no browser on the device, the link stays unopened and the app carries on.
+            try
+            {
+                await Browser.OpenAsync(item.Url, BrowserLaunchMode.External);
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 }

@@ -386,6 +386,10 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
                     var testLabel = new Label { Style = Application.Current?.Resources["CardHeading"] as Style, Text = "Test" };
                     testLabel.Measure(double.PositiveInfinity, double.PositiveInfinity);
                     var currentFontSize = testLabel.FontSize;
+                    #if ANDROID
+                    // FontSize is the style's value; Android draws the text scaled by the font scale
+                    currentFontSize *= Platform.CurrentActivity?.Resources?.Configuration?.FontScale ?? 1f;
+                    #endif
                     
                     // Determine scale factor
                     var expectedBaseSize = DeviceInfo.Platform == DevicePlatform.iOS ? 22f : 18f;
@@ -832,6 +836,13 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     {
         if (!IsKeyboardMode)
         {
+            return;
+        }
+
+        // Only the key-down acts, so a press moves focus once; its key-up passes on
+        if (e.Event?.Action != Android.Views.KeyEventActions.Down)
+        {
+            e.Handled = false;
             return;
         }
 

@@ -61,6 +61,12 @@ namespace Android.App
     public class Activity : Context
     {
         Android.Views.Window? _window;
+        Android.Content.Res.Resources? _keptResources;
+
+        /// <summary>The device's resources; once the activity is destroyed, or recreated for a configuration change, they keep the configuration it had.</summary>
+        public override Android.Content.Res.Resources? Resources => _keptResources ?? base.Resources;
+
+        internal void KeepConfiguration() => _keptResources ??= Android.Content.Res.Resources.System.Copy();
 
         public virtual Intent? Intent { get; set; }
 
@@ -86,7 +92,11 @@ namespace Android.App
 
         internal void PerformNewIntent(Intent? intent) => OnNewIntent(intent);
 
-        internal void PerformDestroy() => OnDestroy();
+        internal void PerformDestroy()
+        {
+            KeepConfiguration();
+            OnDestroy();
+        }
 
         protected virtual void OnCreate(Bundle? savedInstanceState)
         {

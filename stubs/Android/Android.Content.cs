@@ -117,6 +117,9 @@ namespace Android.Content.Res
         public HardKeyboardHidden HardKeyboardHidden { get; set; } = HardKeyboardHidden.Yes;
 
         public KeyboardType Keyboard { get; set; } = KeyboardType.Nokeys;
+
+        /// <summary>The user's text size setting: the factor by which scaled text is drawn larger.</summary>
+        public float FontScale { get; set; } = 1f;
     }
 
     public class Resources : Java.Lang.Object
@@ -125,5 +128,11 @@ namespace Android.Content.Res
         public static Resources System { get; } = new Resources();
 
         public Configuration Configuration { get; } = new Configuration();
+
+        /// <summary>Resources that keep the configuration as it is now, as a destroyed activity's do.</summary>
+        internal Resources Copy() => new Resources
+        {
+            Configuration = { HardKeyboardHidden = Configuration.HardKeyboardHidden, Keyboard = Configuration.Keyboard, FontScale = Configuration.FontScale }
+        };
     }
 }

@@ -144,8 +144,8 @@ namespace Android.Views
         public void SetBackgroundColor(Android.Graphics.Color color) => BackgroundColor = color;
 
         /// <summary>
-        /// Hands a key to this view's key listener; true when it was handled. A confirm key that the
-        /// listener leaves unhandled performs the click of a clickable, enabled view, as View.onKeyDown does.
+        /// Hands a key to this view's key listener; true when it was handled. A confirm key's key-down that the
+        /// listener leaves unhandled performs the click of a clickable, enabled view, once for the press.
         /// </summary>
         public bool DispatchKeyEvent(KeyEvent e)
         {
@@ -157,7 +157,7 @@ namespace Android.Views
                 if (args.Handled)
                     return true;
             }
-            if (e.KeyCode is Keycode.Enter or Keycode.DpadCenter or Keycode.Space && Clickable && Enabled)
+            if (e.Action == KeyEventActions.Down && e.KeyCode is Keycode.Enter or Keycode.DpadCenter or Keycode.Space && Clickable && Enabled)
             {
                 PerformClick();
                 return true;

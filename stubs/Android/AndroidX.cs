@@ -65,11 +65,12 @@ namespace AndroidX.RecyclerView.Widget
     }
 
     /// <summary>
-    /// With no screen, every row counts as fully visible below the scroll position, which ScrollToPosition
-    /// moves to the row asked for.
+    /// With no screen, a screenful of rows from the scroll position counts as fully visible; ScrollToPosition
+    /// scrolls the least that brings the row asked for on screen, and not at all for a row already there.
     /// </summary>
     public class LinearLayoutManager : RecyclerView.LayoutManager
     {
+        const int RowsOnScreen = 8;
         int _firstPosition;
 
         public LinearLayoutManager(Context? context)
@@ -82,6 +83,12 @@ namespace AndroidX.RecyclerView.Widget
             return count == 0 ? -1 : Math.Min(_firstPosition, count - 1);
         }
 
-        public void ScrollToPosition(int position) => _firstPosition = Math.Max(0, position);
+        public void ScrollToPosition(int position)
+        {
+            if (position < _firstPosition)
+                _firstPosition = Math.Max(0, position);
+            else if (position >= _firstPosition + RowsOnScreen)
+                _firstPosition = position - RowsOnScreen + 1;
+        }
     }
 }

@@ -80,11 +80,12 @@ public class KeyboardTests
     }
 
     [Fact]
-    public void Timetable_DownMovesTheListsSelection()
+    public void Timetable_DownMovesTheListsSelectionOneRowAPress_AndEnterKeepsIt()
     {
         Device.Launch(keyboard: true);
         TimetableTests.AddCustom("Art", "Higher", new DateTime(2027, 5, 20));
         TimetableTests.AddCustom("English", "National 5", new DateTime(2027, 4, 27));
+        TimetableTests.AddCustom("Maths", "Advanced Higher", new DateTime(2027, 5, 3));
         Device.TapMenu("Timetable");
         var list = Device.Find<ListView>(Device.Page, "ItemsListView");
         Device.Do(() => list.Focus());
@@ -92,6 +93,10 @@ public class KeyboardTests
         Press(Keycode.DpadDown);
         var groups = Phone.OnUi(() => list.ItemsSource.Cast<object>().ToList());
         Assert.Same(groups[1], Phone.OnUi(() => list.SelectedItem));
+        Press(Keycode.DpadDown);
+        Assert.Same(groups[2], Phone.OnUi(() => list.SelectedItem));
+        Press(Keycode.Enter);
+        Assert.Same(groups[2], Phone.OnUi(() => list.SelectedItem));
         Assert.IsType<TimetablePage>(Device.Page);
     }
 
@@ -99,16 +104,19 @@ public class KeyboardTests
     public void WithoutAKeyboard_F1LeavesTheMenuClosed_UntilOneIsAttached()
     {
         Device.Launch();
+        var firstHome = Device.Find<ListView>(Device.Page, "HomepageListView");
         Phone.OnUi(() => ((Android.Views.View)Device.Shell.Handler!.PlatformView!).RequestFocus());
         Press(Keycode.F1);
         Assert.False(MenuOpen);
 
+        // Attaching a keyboard recreates the activity, with a new window and home page
         Phone.AttachKeyboard();
         Thread.Sleep(3500);
         Phone.Settle();
         Device.Do(() => Device.Shell.GoToAsync("timetable"));
         Press(Keycode.F1);
         Assert.True(MenuOpen);
+        Assert.False(Phone.OnUi(() => firstHome.Behaviors.OfType<MyExams.Behaviors.ListViewKeyboardBehavior>().Single().IsKeyboardMode));
     }
 
     [Fact]

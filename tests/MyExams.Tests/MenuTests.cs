@@ -57,6 +57,20 @@ public class MenuTests
         Assert.Contains($"[browser] {guide.Url}", Phone.Shown);
         Assert.True(Tracked(FirebaseEvents.URL_CLICKED, "url", guide.Url));
         Assert.Null(Phone.OnUi(() => list.SelectedItem));
+
+        // On a device with no browser the link stays unopened, and the app carries on
+        var crashes = Phone.Crashes.Count;
+        Phone.HasBrowser = false;
+        try
+        {
+            Device.Do(() => list.SelectedItem = guide);
+        }
+        finally
+        {
+            Phone.HasBrowser = true;
+        }
+        Assert.Equal(crashes, Phone.Crashes.Count);
+        Assert.IsType<GuidePage>(Device.Page);
     }
 
     [Fact]

@@ -18,4 +18,22 @@ public class StartTests
         Assert.Equal(new[] { HomepageMenuItem.Timetable, HomepageMenuItem.Guides, HomepageMenuItem.Export }, items);
         Assert.Equal("Version : 1.0.1", Phone.OnUi(() => Device.Shell.VersionLabel.Text));
     }
+
+    [Fact]
+    public void Start_WithALargeTextSetting_PutsEachHomeItemsImageUnderItsText()
+    {
+        var configuration = Android.Content.Res.Resources.System.Configuration;
+        configuration.FontScale = 1.5f;
+        try
+        {
+            Device.Launch();
+        }
+        finally
+        {
+            configuration.FontScale = 1f;
+        }
+        var list = Device.Find<ListView>(Device.Page, "HomepageListView");
+        var grid = Phone.OnUi(() => (Grid)((Border)((ViewCell)list.ItemTemplate.CreateContent()).View).Content);
+        Assert.Single(grid.ColumnDefinitions);
+    }
 }

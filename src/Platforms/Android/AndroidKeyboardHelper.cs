@@ -59,6 +59,14 @@ namespace MyExams.Platforms.Android
 
                 androidView.KeyPress += (sender, e) =>
                 {
+                    // Only the key-down acts, so a press moves focus or clicks once; its key-up
+                    // passes on.
+                    if (e.Event?.Action != KeyEventActions.Down)
+                    {
+                        e.Handled = false;
+                        return;
+                    }
+
                     switch (e.KeyCode)
                     {
                         case Keycode.Tab:

@@ -78,6 +78,13 @@ namespace MyExams.Platforms.Android
                 var recyclerView = sender as RecyclerView;
                 if (recyclerView != null)
                 {
+                    // Only the key-down acts, so a press moves or selects once; its key-up passes on.
+                    if (e.Event?.Action != KeyEventActions.Down)
+                    {
+                        e.Handled = false;
+                        return;
+                    }
+
                     // Arrow keys (Up/Down)
                     switch (e.KeyCode)
                     {
@@ -121,8 +128,8 @@ namespace MyExams.Platforms.Android
         }
 
         /// <summary>
-        /// Moves from the first fully visible row, not from the selected row, so repeated presses
-        /// depend on the scroll position.
+        /// Moves from the selected row, or with none selected from the first fully visible row, so
+        /// repeated presses do not depend on the scroll position.
         /// </summary>
         private static void NavigateListView(RecyclerView recyclerView, ListView listView, int direction)
         {
@@ -131,21 +138,22 @@ namespace MyExams.Platforms.Android
                 var layoutManager = recyclerView.GetLayoutManager() as LinearLayoutManager;
                 if (layoutManager == null) return;
 
-                // Şu an görünen ilk pozisyon
-                var firstVisiblePosition = layoutManager.FindFirstCompletelyVisibleItemPosition();
+                // The selected row, else the first fully visible one
+                var selectedPosition = listView.ItemsSource?.Cast<object>().ToList().IndexOf(listView.SelectedItem) ?? -1;
+                var currentPosition = selectedPosition >= 0 ? selectedPosition : layoutManager.FindFirstCompletelyVisibleItemPosition();
                 // -1 means no row is fully visible, for example a row taller than the list; start
                 // from the top.
-                if (firstVisiblePosition == -1)
+                if (currentPosition == -1)
                 {
-                    firstVisiblePosition = 0;
+                    currentPosition = 0;
                 }
 
                 // Yeni pozisyon hesapla
-                var newPosition = System.Math.Max(0, System.Math.Min(firstVisiblePosition + direction, 
+                var newPosition = System.Math.Max(0, System.Math.Min(currentPosition + direction, 
                     recyclerView.GetAdapter()?.ItemCount - 1 ?? 0));
 
                 // RecyclerView'ı scroll et
-                if (newPosition != firstVisiblePosition)
+                if (newPosition != currentPosition)
                 {
                     layoutManager.ScrollToPosition(newPosition);
                     
@@ -175,9 +183,10 @@ namespace MyExams.Platforms.Android
                 var layoutManager = recyclerView.GetLayoutManager() as LinearLayoutManager;
                 if (layoutManager == null) return;
 
-                // Enter selects the first fully visible row; it does nothing when none is fully
-                // visible.
-                var currentPosition = layoutManager.FindFirstCompletelyVisibleItemPosition();
+                // Enter selects the selected row, or with none selected the first fully visible
+                // row; it does nothing when neither exists.
+                var selectedPosition = listView.ItemsSource?.Cast<object>().ToList().IndexOf(listView.SelectedItem) ?? -1;
+                var currentPosition = selectedPosition >= 0 ? selectedPosition : layoutManager.FindFirstCompletelyVisibleItemPosition();
                 if (currentPosition == -1) return;
 
                 Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(() =>

@@ -16,12 +16,13 @@ namespace MyExams.Platforms.Android
     {
         private bool _isKeyboardConnected = false;
         private bool _isKeyboardMode = false;
-        private readonly Context _context;
+
+        // Read at each check, so a recreated Activity is followed and a destroyed one is not
+        // kept; falls back to the application context when no Activity exists.
+        private static Context CurrentContext => Platform.CurrentActivity ?? global::Android.App.Application.Context;
 
         public KeyboardDetectionService()
         {
-            // Falls back to the application context when no Activity exists yet.
-            _context = Platform.CurrentActivity ?? global::Android.App.Application.Context;
             // The first check runs before any subscriber can exist, so its change event is not
             // observed.
             CheckKeyboardStatus();
@@ -61,7 +62,7 @@ namespace MyExams.Platforms.Android
 
             try
             {
-                var configuration = _context?.Resources?.Configuration;
+                var configuration = CurrentContext?.Resources?.Configuration;
                 if (configuration != null)
                 {
                     // Either signal counts: a keyboard reported as not hidden, or any keyboard

@@ -185,6 +185,8 @@ namespace Android.StandIn
 
         public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options)
         {
+            if (!Phone.HasBrowser)
+                throw new ActivityNotFoundException(uri.OriginalString);
             Phone.Open("browser", uri.OriginalString, uri);
             return Task.FromResult(true);
         }

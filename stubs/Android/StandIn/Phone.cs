@@ -1,10 +1,11 @@
 // Stand-in for the Android device and OS: starts the application and its activities, keeps the app's data
-// folder and preferences in a folder of its own, attaches or detaches a hardware keyboard, sends key
-// presses to the focused view, and answers dialogs as the run's user says. What the device is asked to
-// show is printed and kept in Shown.
+// folder and preferences in a folder of its own, attaches or detaches a hardware keyboard (recreating each
+// activity that does not handle that change itself), sends key presses to the focused view, and answers
+// dialogs as the run's user says. What the device is asked to show is printed and kept in Shown.
 using System.Reflection;
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.Content.Res;
 using Android.Runtime;
 using Android.Views;
@@ -31,6 +32,9 @@ namespace Android.StandIn
 
         /// <summary>Exceptions that reached the top of the UI thread unhandled.</summary>
         public static List<Exception> Crashes { get; } = new();
+
+        /// <summary>Whether the device has a browser app; without one, opening a link in the browser fails.</summary>
+        public static bool HasBrowser { get; set; } = true;
 
         /// <summary>The theme that the device's system settings ask for.</summary>
         public static AppTheme SystemTheme { get; set; } = AppTheme.Light;
@@ -77,27 +81,52 @@ namespace Android.StandIn
                 return s_answers.Count > 0 ? s_answers.Dequeue() : null;
         }
 
-        public static void AttachKeyboard()
+        public static void AttachKeyboard() => ChangeConfiguration(ConfigChanges.Keyboard | ConfigChanges.KeyboardHidden, configuration =>
         {
-            Resources.System.Configuration.Keyboard = KeyboardType.Qwerty;
-            Resources.System.Configuration.HardKeyboardHidden = HardKeyboardHidden.No;
+            configuration.Keyboard = KeyboardType.Qwerty;
+            configuration.HardKeyboardHidden = HardKeyboardHidden.No;
+        });
+
+        public static void DetachKeyboard() => ChangeConfiguration(ConfigChanges.Keyboard | ConfigChanges.KeyboardHidden, configuration =>
+        {
+            configuration.Keyboard = KeyboardType.Nokeys;
+            configuration.HardKeyboardHidden = HardKeyboardHidden.Yes;
+        });
+
+        /// <summary>
+        /// Changes the device's configuration as Android does: each running activity that does not declare that it
+        /// handles these changes keeps the configuration it had, and is recreated.
+        /// </summary>
+        static void ChangeConfiguration(ConfigChanges changes, Action<Configuration> change)
+        {
+            List<Activity> recreated;
+            lock (s_lock)
+                recreated = s_activities.Where(a => (changes & ~(a.GetType().GetCustomAttribute<ActivityAttribute>()?.ConfigurationChanges ?? 0)) != 0).ToList();
+            foreach (var activity in recreated)
+                activity.KeepConfiguration();
+            change(Resources.System.Configuration);
+            foreach (var activity in recreated)
+                Recreate(activity);
         }
 
-        public static void DetachKeyboard()
-        {
-            Resources.System.Configuration.Keyboard = KeyboardType.Nokeys;
-            Resources.System.Configuration.HardKeyboardHidden = HardKeyboardHidden.Yes;
-        }
-
-        /// <summary>Presses a key: the focused view gets it first, then each of its ancestors until one handles it.</summary>
+        /// <summary>
+        /// Presses a key, as a key-down and then a key-up: the focused view gets each first, then each of its
+        /// ancestors until one handles it. True when the key-down was handled.
+        /// </summary>
         public static bool PressKey(Keycode key, bool ctrl = false, bool shift = false)
+        {
+            var handled = SendKey(new KeyEvent(KeyEventActions.Down, key, ctrl, shift));
+            SendKey(new KeyEvent(KeyEventActions.Up, key, ctrl, shift));
+            return handled;
+        }
+
+        static bool SendKey(KeyEvent e)
         {
             return Looper.Main.Run(() =>
             {
                 var activity = CurrentActivity;
                 if (activity == null)
                     return false;
-                var e = new KeyEvent(KeyEventActions.Down, key, ctrl, shift);
                 try
                 {
                     for (View? view = activity.CurrentFocus ?? activity.Window.DecorView; view != null; view = view.Parent as View)
