@@ -1,8 +1,12 @@
 using System;
+#if ANDROID
 using Android.Views;
+#endif
 using Microsoft.Maui.Controls;
 using System.Threading.Tasks;
+#if ANDROID
 using View = Android.Views.View;
+#endif
 
 namespace MyExams;
 
@@ -26,6 +30,7 @@ public partial class AppShell : Shell
             // Try to give HomeButton the focus
             if (!HomeButton.Focus())
             {
+#if ANDROID
                 // If focus fails, try requesting focus one more time through the native view
                 var nativeView = HomeButton.Handler?.PlatformView as View;
                 // The cast yields null when the handler is missing or the platform view is not an
@@ -44,8 +49,10 @@ public partial class AppShell : Shell
                         nativeView.AnnounceForAccessibility("Home button focused. Press Enter to navigate to home.");
                     }            
                 }
+#endif
             }
 
+#if ANDROID
             // Get and configure all button views safely
             // Use ?.Handler?.PlatformView to handle null cases
             var timetableView = TimetableButton?.Handler?.PlatformView as View;
@@ -105,6 +112,7 @@ public partial class AppShell : Shell
                 themeView.Focusable = true;
                 themeView.FocusableInTouchMode = true;
             }
+#endif
         }
         catch (Exception)
         {

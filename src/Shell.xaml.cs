@@ -317,6 +317,7 @@ public partial class AppShell : Shell
             }
             var current = CurrentPage;
 
+#if ANDROID
             try
             {
                 var decorFocus = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity?.CurrentFocus;
@@ -325,6 +326,7 @@ public partial class AppShell : Shell
             {
                 System.Diagnostics.Debug.WriteLine($"Failed to log activity focus: {ex.Message}");
             }
+#endif
         }
         catch (Exception ex)
         {

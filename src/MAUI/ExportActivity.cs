@@ -1,3 +1,4 @@
+#if ANDROID
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -79,3 +80,4 @@ namespace MyExams.MAUI
         }
     }
 }
+#endif

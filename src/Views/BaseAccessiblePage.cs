@@ -170,6 +170,7 @@ public abstract class BaseAccessiblePage : ContentPage
                 // afterwards, no Android listeners are added for this appearance.
                 await Task.Delay(500);
 
+#if ANDROID
                 if (Handler?.PlatformView is Android.Views.View platformView)
                 {
                     platformView.FocusChange += (s, e) =>
@@ -199,6 +200,7 @@ public abstract class BaseAccessiblePage : ContentPage
                         e.Handled = false;
                     };
                 }
+#endif
             });
         }
         catch (Exception)
@@ -215,10 +217,12 @@ public abstract class BaseAccessiblePage : ContentPage
         {
             LogFocusableElements();
 
+#if ANDROID
             if (Handler?.PlatformView is Android.Views.View platformView)
             {
                 var currentFocus = Platform.CurrentActivity?.CurrentFocus;
             }
+#endif
         }
         catch (Exception)
         {

@@ -613,11 +613,13 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
         try
         {
             // Find and remove any keyboard handlers that might be set by MainPage
+            #if ANDROID
             if (HomepageListView?.Handler?.PlatformView is Android.Views.View listView)
             {
                 // Clear existing key press handlers to avoid conflicts
                 // We'll set up our own clean handlers
             }
+            #endif
         }
         catch (Exception)
         {
@@ -630,6 +632,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     /// </summary>
     private void OnPageHandlerChanged(object? sender, EventArgs e)
     {
+        #if ANDROID
         var nativeView = Handler?.PlatformView as Android.Views.View;
         if (nativeView != null)
         {
@@ -638,6 +641,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
             nativeView.KeyPress -= OnPageKeyPress;
             nativeView.KeyPress += OnPageKeyPress;
         }
+        #endif
     }
     
     /// <summary>
@@ -688,6 +692,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
         }
         return null;
     }
+    #endif
 
     /// <summary>
     /// Focus can return to the toolbar from the main content.
@@ -716,7 +721,6 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
         {
         }
     }
-    #endif
     
     /// <summary>
     /// IFocusCoordinatedPage implementation: Focus the main content area
@@ -829,6 +833,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
 
     #region Breaking Change Simplification - New Android Focus Handling
 
+    #if ANDROID
     /// <summary>
     /// Handle key presses on the page while in keyboard mode
     /// </summary>
@@ -1007,6 +1012,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
                 break;
         }
     }
+    #endif
     
     /// <summary>
     /// SIMPLIFIED activation handler
@@ -1050,6 +1056,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     {
         try
         {
+            #if ANDROID
             if (nativeButton is Android.Views.View androidButton)
             {
                 MainThread.BeginInvokeOnMainThread(() =>
@@ -1066,6 +1073,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
                     }
                 });
             }
+            #endif
         }
         catch (Exception ex)
         {

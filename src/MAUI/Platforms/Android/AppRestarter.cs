@@ -1,3 +1,4 @@
+#if ANDROID
 using Android.App;
 using Microsoft.Maui.ApplicationModel;
 
@@ -29,3 +30,4 @@ namespace MyExams.MAUI.Platforms.Android
         }
     }
 }
+#endif
