@@ -106,6 +106,13 @@ public partial class AppShell : Shell
                 accessibilityView.FocusableInTouchMode = true;
             }
 
+            var reportIssueView = ReportIssueButton?.Handler?.PlatformView as View;
+            if (reportIssueView is not null)
+            {
+                reportIssueView.Focusable = true;
+                reportIssueView.FocusableInTouchMode = true;
+            }
+
             var themeView = ThemeToggleButton?.Handler?.PlatformView as View;
             if (themeView is not null)
             {

@@ -92,6 +92,11 @@ public partial class AppShell : Shell
         {
             Cleanup();
         }
+        else
+        {
+            // The constructor's update returned early, before a handler existed
+            UpdateThemeToggle();
+        }
     }
 
     private void Cleanup()
@@ -504,7 +509,7 @@ public partial class AppShell : Shell
             }
             catch (Exception ex)
             {
-
+                System.Diagnostics.Debug.WriteLine($"Failed to compose the issue report e-mail: {ex.Message}");
             }
         });
     }

@@ -36,6 +36,12 @@ public class ShellKeyboardNavigationBehavior : Behavior<Shell>
         base.OnDetachingFrom(shell);
         
         shell.HandlerChanged -= OnShellHandlerChanged;
+#if ANDROID
+        if (shell.Handler?.PlatformView is global::Android.Views.View androidShellView)
+        {
+            androidShellView.KeyPress -= OnShellKeyPress;
+        }
+#endif
         _shell = null;
     }
     

@@ -23,6 +23,8 @@ public abstract class BaseAccessiblePage : ContentPage
     /// </summary>
     protected bool IsKeyboardConnected => KeyboardService?.IsKeyboardConnected ?? false;
 
+    private bool _isFocusTrackingSetUp;
+
     public BaseAccessiblePage()
     {
         InitializeKeyboardService();
@@ -112,9 +114,13 @@ public abstract class BaseAccessiblePage : ContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
-        // Runs on every appearance, so each return to the page adds another set of Focused,
-        // Unfocused, FocusChange and KeyPress handlers; none are removed in OnDisappearing.
-        SetupFocusTracking();
+        // Set up on the first appearance only, so a return to the page adds no second set of
+        // Focused, Unfocused, FocusChange and KeyPress handlers.
+        if (!_isFocusTrackingSetUp)
+        {
+            _isFocusTrackingSetUp = true;
+            SetupFocusTracking();
+        }
 
         if (KeyboardService != null)
         {

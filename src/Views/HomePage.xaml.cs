@@ -601,7 +601,9 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
         // Remove any existing keyboard handlers from MainPage to avoid double handling
         RemoveExistingKeyboardHandlers();
         
-        // Ensure the HomePage receives keyboard input properly
+        // Ensure the HomePage receives keyboard input properly; this runs at each appearance, so
+        // the handler is removed first
+        HandlerChanged -= OnPageHandlerChanged;
         HandlerChanged += OnPageHandlerChanged;
     }
     
@@ -923,6 +925,8 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
                 }
                 else
                 {
+                    // The only element keeps focus, so Enter and Space still reach it
+                    _currentFocusIndex = 0;
                     e.Handled = false;
                     return;
                 }

@@ -78,7 +78,7 @@ public class MenuTests
     {
         var folder = Device.Launch();
         Device.Do(() => Device.Shell.FlyoutIsPresented = true);
-        Device.TapMenu("Theme");
+        Device.TapMenu("Use Dark Mode");
         Assert.Equal(AppTheme.Dark, Phone.OnUi(() => Application.Current!.RequestedTheme));
         Assert.Contains("[alert] Theme Changed: Please restart the app to fully apply the theme change. [OK]", Phone.Shown);
         Assert.False(Phone.OnUi(() => Device.Shell.FlyoutIsPresented));
@@ -86,7 +86,7 @@ public class MenuTests
 
         Device.Launch(folder: folder);
         Assert.Equal(AppTheme.Dark, Phone.OnUi(() => Application.Current!.RequestedTheme));
-        Device.TapMenu("Theme");
+        Device.TapMenu("Use Light Mode");
         Assert.Equal(AppTheme.Light, Phone.OnUi(() => Application.Current!.RequestedTheme));
         Assert.Equal("Use Dark Mode", Phone.OnUi(() => Device.Shell.ThemeToggleButton.Text));
     }

@@ -12,7 +12,7 @@ public class StartTests
         Device.Launch();
 
         var rows = Phone.OnUi(() => ((Element)Device.Shell.FlyoutContent).GetVisualTreeDescendants().OfType<Button>().Select(b => b.Text).ToList());
-        Assert.Equal(new[] { "Home", "Timetable", "Add Qualifications Scotland Exam", "Add Custom Exam", "Guides", "Export", "Privacy Policy", "Accessibility", "Report An Issue", "Theme" }, rows);
+        Assert.Equal(new[] { "Home", "Timetable", "Add Qualifications Scotland Exam", "Add Custom Exam", "Guides", "Export", "Privacy Policy", "Accessibility", "Report An Issue", "Use Dark Mode" }, rows);
         var home = Assert.IsType<HomePage>(Device.Page);
         var items = Phone.OnUi(() => home.FindByName<ListView>("HomepageListView").ItemsSource.Cast<HomepageMenuItem>().Select(i => i.id).ToList());
         Assert.Equal(new[] { HomepageMenuItem.Timetable, HomepageMenuItem.Guides, HomepageMenuItem.Export }, items);

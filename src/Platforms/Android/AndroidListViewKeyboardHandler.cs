@@ -199,13 +199,13 @@ namespace MyExams.Platforms.Android
                         
                         // ListView_ItemSelected event'ini manuel olarak tetikle
                         var parentPage = listView.Parent as Page;
-                        // The first lookup is public-only, so a parent with only a non-public
-                        // OnItemSelected never gets the call. The invoke then needs a non-public
-                        // instance method taking (sender, args).
-                        if (parentPage != null && parentPage.GetType().GetMethod("OnItemSelected") != null)
+                        // Both lookups find a public or non-public instance method; the invoke
+                        // needs one taking (sender, args).
+                        if (parentPage != null && parentPage.GetType().GetMethod("OnItemSelected",
+                                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)
                         {
                             var onItemSelectedMethod = parentPage.GetType().GetMethod("OnItemSelected", 
-                                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                             
                             var args = new SelectedItemChangedEventArgs(item, currentPosition);
                             onItemSelectedMethod?.Invoke(parentPage, new object[] { listView, args });
