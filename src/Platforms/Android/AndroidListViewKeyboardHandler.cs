@@ -138,9 +138,7 @@ namespace MyExams.Platforms.Android
                 var layoutManager = recyclerView.GetLayoutManager() as LinearLayoutManager;
                 if (layoutManager == null) return;
 
-                // The selected row, else the first fully visible one
-                var selectedPosition = listView.ItemsSource?.Cast<object>().ToList().IndexOf(listView.SelectedItem) ?? -1;
-                var currentPosition = selectedPosition >= 0 ? selectedPosition : layoutManager.FindFirstCompletelyVisibleItemPosition();
+                var currentPosition = CurrentPosition(layoutManager, listView);
                 // -1 means no row is fully visible, for example a row taller than the list; start
                 // from the top.
                 if (currentPosition == -1)
@@ -176,6 +174,16 @@ namespace MyExams.Platforms.Android
             }
         }
 
+        /// <summary>
+        /// The selected row, or with none selected the first fully visible row; -1 when neither
+        /// exists.
+        /// </summary>
+        private static int CurrentPosition(LinearLayoutManager layoutManager, ListView listView)
+        {
+            var selectedPosition = listView.ItemsSource?.Cast<object>().ToList().IndexOf(listView.SelectedItem) ?? -1;
+            return selectedPosition >= 0 ? selectedPosition : layoutManager.FindFirstCompletelyVisibleItemPosition();
+        }
+
         private static void SelectCurrentItem(RecyclerView recyclerView, ListView listView)
         {
             try
@@ -185,8 +193,7 @@ namespace MyExams.Platforms.Android
 
                 // Enter selects the selected row, or with none selected the first fully visible
                 // row; it does nothing when neither exists.
-                var selectedPosition = listView.ItemsSource?.Cast<object>().ToList().IndexOf(listView.SelectedItem) ?? -1;
-                var currentPosition = selectedPosition >= 0 ? selectedPosition : layoutManager.FindFirstCompletelyVisibleItemPosition();
+                var currentPosition = CurrentPosition(layoutManager, listView);
                 if (currentPosition == -1) return;
 
                 Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(() =>
