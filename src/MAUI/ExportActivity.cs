@@ -62,7 +62,7 @@ namespace MyExams.MAUI
         {
             var dataStore = ServiceHelper.GetService<DataStore>();
             var subjects = new List<Subject>();
-            foreach (var group in dataStore.GetTimetableItems2().GroupBy(item => item.subject))
+            foreach (var group in dataStore.GetTimetableItems().GroupBy(item => item.subject))
             {
                 var subjectItem = new Subject { subjectName = group.Key, exams = new List<StudyPlanner.Models.Export.Exam>() };
                 foreach (MyExams.Models.Entities.Exam item in group)

@@ -13,7 +13,7 @@ namespace MyExams.Services
 
         readonly string _file = Path.Combine(FileSystem.AppDataDirectory, "exams.json");
 
-        public List<Exam> GetTimetableItems2() =>
+        public List<Exam> GetTimetableItems() =>
             Load().OrderBy(exam => exam.Day.Date).ThenBy(exam => exam.StartTime).ToList();
 
         /// <summary>

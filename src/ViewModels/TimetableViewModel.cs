@@ -79,7 +79,7 @@ namespace MyExams.ViewModels
         public void LoadItems()
         {
             IsBusy = true;
-            var exams = _dataStore.GetTimetableItems2();
+            var exams = _dataStore.GetTimetableItems();
             HasNoExams = exams.Count == 0;
 
             var selected = LabelList.ToDictionary(label => label.Name ?? "", label => label.IsSelected);

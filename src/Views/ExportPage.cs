@@ -22,7 +22,7 @@ namespace MyExams.Views
 
         async void OnShareClicked(object? sender, EventArgs e)
         {
-            var exams = ServiceHelper.GetService<DataStore>().GetTimetableItems2();
+            var exams = ServiceHelper.GetService<DataStore>().GetTimetableItems();
             if (exams.Count == 0)
             {
                 await DisplayAlert("Export", "You have no exams to export.", "OK");

@@ -87,7 +87,7 @@ public class TimetableTests
         Device.Tap(Device.TitleButton(Device.Page, "\uf00d"));
 
         Assert.Equal(new[] { "Higher: Biology", "National 5: English" }, Groups);
-        Assert.Equal(new[] { "Biology", "English" }, Phone.OnUi(() => MyExams.ServiceHelper.GetService<MyExams.Services.DataStore>().GetTimetableItems2().Select(e => e.subject).OrderBy(x => x)));
+        Assert.Equal(new[] { "Biology", "English" }, Phone.OnUi(() => MyExams.ServiceHelper.GetService<MyExams.Services.DataStore>().GetTimetableItems().Select(e => e.subject).OrderBy(x => x)));
     }
 
     /// <summary>Taps the delete button of the row that shows this subject.</summary>
@@ -138,7 +138,7 @@ public class TimetableTests
         Device.Tap(Device.Find<Button>(form, "Save"));
         Assert.Contains("[alert] Times: The end time must be after the start time. [OK]", Phone.Shown);
         Assert.Same(form, Device.Page);
-        Assert.Empty(Phone.OnUi(() => MyExams.ServiceHelper.GetService<MyExams.Services.DataStore>().GetTimetableItems2()));
+        Assert.Empty(Phone.OnUi(() => MyExams.ServiceHelper.GetService<MyExams.Services.DataStore>().GetTimetableItems()));
     }
 
     [Fact]
@@ -157,7 +157,7 @@ public class TimetableTests
         Device.Select(Device.Find<ListView>(Device.Page, "SqaExams"), e => ((Exam)e).subject == "Mathematics" && ((Exam)e).qualification == "Higher");
         Assert.Contains("[alert] Already added: This exam is already in your timetable. [OK]", Phone.Shown);
         Assert.IsType<NewElnorioExamPage>(Device.Page);
-        Assert.Single(Phone.OnUi(() => MyExams.ServiceHelper.GetService<MyExams.Services.DataStore>().GetTimetableItems2()));
+        Assert.Single(Phone.OnUi(() => MyExams.ServiceHelper.GetService<MyExams.Services.DataStore>().GetTimetableItems()));
     }
 
     [Fact]
@@ -181,7 +181,7 @@ public class TimetableTests
         Device.Select(Device.Find<ListView>(popup, "LookupResults"), _ => true);
         Device.Tap(Device.Find<Button>(Device.Page, "ExamDetailsAction"));
         Assert.Contains("[alert] Already added: This exam is already in your timetable. [OK]", Phone.Shown);
-        Assert.Equal(new[] { "Higher: Biology" }, Phone.OnUi(() => MyExams.ServiceHelper.GetService<MyExams.Services.DataStore>().GetTimetableItems2().Select(e => $"{e.qualification}: {e.subject}")));
+        Assert.Equal(new[] { "Higher: Biology" }, Phone.OnUi(() => MyExams.ServiceHelper.GetService<MyExams.Services.DataStore>().GetTimetableItems().Select(e => $"{e.qualification}: {e.subject}")));
     }
 
     [Fact]
