@@ -16,7 +16,7 @@ namespace MyExams.Views;
 
 public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
 {
-    #region Breaking Change Simplification - Remove Complex Focus Management
+    #region Focus State
     
     /// <summary>
     /// Current focus index for keyboard navigation
@@ -71,12 +71,8 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
         // Set the view model as the binding context for automatic data binding
         BindingContext = viewModel;
         
-        #region Phase 4B.11 - Slim HomePage Constructor
-        
         // Set up font scale monitoring
         SetupFontScaleMonitoring();
-        
-        #endregion
     }
 
     #region Focus Management
@@ -91,8 +87,8 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
         // Set up focusable elements list
         BuildFocusableElementsList();
         
-        // Set up simplified keyboard handling
-        SetupSimplifiedKeyboardHandling();
+        // Set up keyboard handling
+        SetupKeyboardHandling();
         
         // Update layout based on current font scale
         UpdateLayoutForFontScale();
@@ -544,7 +540,6 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
 
     /// <summary>
     /// Creates theme-aware text content for a ListView item
-    /// Extracted from original template for reuse
     /// </summary>
     private StackLayout CreateTextContent()
     {
@@ -578,7 +573,6 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
 
     /// <summary>
     /// Creates theme-aware image for a ListView item
-    /// Extracted from original template for reuse
     /// </summary>
     private Image CreateImage()
     {
@@ -594,9 +588,9 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     }
     
     /// <summary>
-    /// Setup simplified keyboard handling for Android focus fixes
+    /// Set up keyboard handling on the page
     /// </summary>
-    private void SetupSimplifiedKeyboardHandling()
+    private void SetupKeyboardHandling()
     {
         // Remove any existing keyboard handlers from MainPage to avoid double handling
         RemoveExistingKeyboardHandlers();
@@ -745,7 +739,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     }
     #endregion
     
-    #region FOUNDATION - UI Management & Configuration
+    #region Keyboard Mode Configuration
     
     /// <summary>
     /// Configure HomePage specific settings for keyboard navigation
@@ -833,7 +827,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
         }
     }
 
-    #region Breaking Change Simplification - New Android Focus Handling
+    #region Keyboard Navigation
 
     #if ANDROID
     /// <summary>
@@ -974,7 +968,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     }
     
     /// <summary>
-    /// SIMPLIFIED arrow navigation handler
+    /// Arrow navigation handler
     /// </summary>
     private void HandleArrowNavigation(Android.Views.Keycode keyCode)
     {
@@ -1019,7 +1013,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     #endif
     
     /// <summary>
-    /// SIMPLIFIED activation handler
+    /// Activation handler
     /// </summary>
     private void HandleActivation()
     {
@@ -1036,7 +1030,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     }
     
     /// <summary>
-    /// SIMPLIFIED hamburger button activation
+    /// Hamburger button activation
     /// </summary>
     private void ActivateHamburgerButton()
     {
@@ -1054,7 +1048,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
     }
     
     /// <summary>
-    /// APPLY visual focus to native hamburger button using proper callback
+    /// Apply visual focus to native hamburger button using proper callback
     /// </summary>
     private void ApplyHamburgerButtonFocus(object nativeButton, bool hasFocus)
     {
