@@ -194,7 +194,7 @@ public partial class AppShell : Shell
         });
     }
     /// <summary>
-    /// Opens the menu's row at the given index (0 Home, 1 Timetable, ... 4 Guides, 5 Export).
+    /// Opens the menu's row at the given index, a MenuItemType's value (Home, Timetable, ... Guides, Export).
     /// </summary>
     public Task NavigateFromMenu(int id)
     {

@@ -795,7 +795,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
                 CrashLogger.LogMessage("Navigating to Timetable from HomePage", "HomePage");
                 if (Application.Current?.MainPage is AppShell mainPage)
                 {
-                    await mainPage.NavigateFromMenu(1); // Timetable is index 1
+                    await mainPage.NavigateFromMenu((int)MenuItemType.Timetable);
                 }
             }
 
@@ -805,7 +805,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
                 CrashLogger.LogMessage("Navigating to Guides from HomePage", "HomePage");
                 if (Application.Current?.MainPage is AppShell mainPage)
                 {
-                    await mainPage.NavigateFromMenu(4); // Guides is index 4
+                    await mainPage.NavigateFromMenu((int)MenuItemType.Guides);
                 }
             }
 
@@ -815,7 +815,7 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
                 CrashLogger.LogMessage("Navigating to Export from HomePage", "HomePage");
                 if (Application.Current?.MainPage is AppShell mainPage)
                 {
-                    await mainPage.NavigateFromMenu(5); // Export is index 5
+                    await mainPage.NavigateFromMenu((int)MenuItemType.Export);
                 }
             }
 
