@@ -269,7 +269,6 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
             var child = viewGroup.GetChildAt(i);
             if (child != null)
             {
-                var childInfo = $"{child.GetType().Name} - F:{child.Focusable} E:{child.Enabled} V:{child.Visibility}";
                 var childTypeName = child.GetType().Name;
                 
                 // Look for navigation buttons - be more flexible about focusability
@@ -308,7 +307,6 @@ public partial class HomePage : BaseAccessiblePage, IFocusCoordinatedPage
                             var parent = child.Parent as Android.Views.View;
                             for (int parentLevel = 0; parentLevel < 3 && parent != null; parentLevel++)
                             {
-                                var parentTypeName = parent.GetType().Name;
                                 if (parent.Clickable || parent.Focusable)
                                 {
                                     return parent;

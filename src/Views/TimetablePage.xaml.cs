@@ -27,9 +27,7 @@ namespace MyExams.Views
 				// reaches this page, which then opens the exam details in lookup mode.
 				WeakReferenceMessenger.Default.Register<LookupExamDetailsMessage>(this, async (r , data) =>
 				{
-                    var exam = (Exam)data.Value;
-
-                    await Navigation.PushAsync(new ExamDetailsPage(exam, lookupMode: true));
+                    await Navigation.PushAsync(new ExamDetailsPage(data.Value, lookupMode: true));
                 });
 
                 Shell.Current.CurrentPage.ShowPopup(popup);
